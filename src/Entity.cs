@@ -41,13 +41,14 @@ namespace TimeGuy
         private void moveAxis(Vector2 amount)
         {
             int steps = (int)Math.Ceiling(amount.Length());
+            Vector2 step = amount / steps;
             for (int i = 0; i < steps; i++)
             {
-                Position += amount / steps;
+                Position += step;
                 if (Game1.Room.IsSolid(Position, width, height))
                 {
-                    Position -= amount / steps;
-                    collidedWithTile(-amount / steps);
+                    Position -= step;
+                    collidedWithTile(-step);
                     return;
                 }
             }
