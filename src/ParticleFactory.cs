@@ -673,11 +673,14 @@ namespace TimeGuy
                 particles.Add(p);
             }
 
-            // Each axis is -7 to 7; if both come out 0, Normalize divides by zero and the velocity
-            // becomes NaN.
+            // Each axis is -7 to 7; if both come out 0 there is no direction to normalize, and the
+            // spark keeps a zero velocity and falls from position.
             Vector2 velocity = new Vector2(Game1.RandomNumber.Next(-7, 8), Game1.RandomNumber.Next(-7, 8));
-            velocity.Normalize();
-            // After normalizing, the spark always moves at speed 5 in its random direction.
+            if (velocity != Vector2.Zero)
+            {
+                velocity.Normalize();
+            }
+            // After normalizing, the spark moves at speed 5 in its random direction.
             velocity = velocity * 5;
 
             p.setParameters(new Rectangle(820, 0 + 112, 8, 8), 2f, 0.95f, (byte)255, (byte)4,
@@ -886,10 +889,13 @@ namespace TimeGuy
             float rotation = MathHelper.ToRadians(Game1.RandomNumber.Next(0, 360));
 
             // Each axis is nudged by one of -2/15, -1/15, 0, 1/15 or 2/15 before normalizing; a
-            // zero incoming velocity can still normalize to NaN when both nudges are 0.
+            // zero incoming velocity whose nudges are both 0 has no direction, and stays zero.
             velocity.X += (float)Game1.RandomNumber.Next(-2, 3) / 15;
             velocity.Y += (float)Game1.RandomNumber.Next(-2, 3) / 15;
-            velocity.Normalize();
+            if (velocity != Vector2.Zero)
+            {
+                velocity.Normalize();
+            }
             // Final speed is a random 3 to 11 in the nudged direction.
             velocity = velocity * Game1.RandomNumber.Next(3, 12);
 
