@@ -618,7 +618,7 @@ namespace TimeGuy
 
             float rotation = Entity.Vector2ToRadians(velocity);
 
-            p.setParameters(new Rectangle(128 + offset * 384, 0 + 576, 128, 128), 1f, 1.015f, (byte)255, 1,
+            p.setParameters(new Rectangle(128 + offset * 384, 0 + 576, 128, 128), 1f, 1.015f, 255, 1,
                 rotation, 0f, new Vector2(64f, 110f), 20, 1, true, 0f, Vector2.Zero, Color.White);
 
             // Shifts the spawn point by 8 pixels on both axes.
@@ -637,7 +637,7 @@ namespace TimeGuy
                 particles.Add(p);
             }
 
-            p.setParameters(new Rectangle(768, 0 + 64, 128, 128), 1.0f, 1.025f, (byte)255, (byte)5,
+            p.setParameters(new Rectangle(768, 0 + 64, 128, 128), 1.0f, 1.025f, 255, 5,
                 0f, 0f, null, 3, 0, true, 0f, Vector2.Zero, Color.White);
 
             p.Teleport(position);
@@ -655,7 +655,7 @@ namespace TimeGuy
                 particles.Add(p);
             }
 
-            p.setParameters(new Rectangle(896, 0 + 64, 128, 128), 1.0f, 1.025f, (byte)255, (byte)5,
+            p.setParameters(new Rectangle(896, 0 + 64, 128, 128), 1.0f, 1.025f, 255, 5,
                 rotation - MathHelper.ToRadians(45), 0f, null, 4, 0, true, 0f, Vector2.Zero, Color.White);
 
             p.Teleport(position);
@@ -683,7 +683,7 @@ namespace TimeGuy
             // After normalizing, the spark moves at speed 5 in its random direction.
             velocity = velocity * 5;
 
-            p.setParameters(new Rectangle(820, 0 + 112, 8, 8), 2f, 0.95f, (byte)255, (byte)4,
+            p.setParameters(new Rectangle(820, 0 + 112, 8, 8), 2f, 0.95f, 255, 4,
                 0f, 0f, null, 0, 0, false, 1f, velocity, Color.White);
 
             p.Teleport(position);
@@ -745,7 +745,7 @@ namespace TimeGuy
 
             float rotation = MathHelper.ToRadians(Game1.RandomNumber.Next(0, 360));
 
-            p.setParameters(new Rectangle(0, 0 + 448, 128, 128), 0.9f, 1.01f, (byte)255, (byte)1,
+            p.setParameters(new Rectangle(0, 0 + 448, 128, 128), 0.9f, 1.01f, 255, 1,
                 rotation, 0f, null, 20, 1, true, 0f, Vector2.Zero, Color.White);
 
             p.Teleport(position);
@@ -785,7 +785,7 @@ namespace TimeGuy
             lifetime = MathHelper.Clamp(lifetime, 10, 100);
 
             // The computed value goes in as the FPS argument, with maxFrame 0 and oneShot true.
-            p.setParameters(new Rectangle(288, 0 + 16, 4, 128), 2f, 1f, (byte)64, (byte)1,
+            p.setParameters(new Rectangle(288, 0 + 16, 4, 128), 2f, 1f, 64, 1,
                 rotation, 0f, null, (int)lifetime, 0, true, 0f, velocity, Color.White);
 
             p.Teleport(position);
@@ -804,7 +804,7 @@ namespace TimeGuy
             }
 
             
-            p.setParameters(new Rectangle(0, 0, 192, 192), 1.25f, 1f, (byte)255, (byte)0,
+            p.setParameters(new Rectangle(0, 0, 192, 192), 1.25f, 1f, 255, 0,
                 0, 0f, null, 16, 3, true, 0f, Vector2.Zero, Color.White);
 
             p.Teleport(position);
@@ -828,7 +828,7 @@ namespace TimeGuy
 
             // Origin (0, 128) is the bottom-left corner, so the flare rotates about its base at
             // the explosion centre.
-            p.setParameters(new Rectangle(0, 192, 96, 128), 1.25f, 1.01f, (byte)255, (byte)0,
+            p.setParameters(new Rectangle(0, 192, 96, 128), 1.25f, 1.01f, 255, 0,
                 MathHelper.ToRadians(rotationInDegrees), 0f, new Vector2(0, 128), 16, 1, true, 0f, Vector2.Zero, Color.White);
 
             p.Teleport(position);
@@ -868,7 +868,7 @@ namespace TimeGuy
 
             float rotation = MathHelper.ToRadians(Game1.RandomNumber.Next(0, 360));
 
-            p.setParameters(new Rectangle(384, 0 + 320, 128, 128), 0.7f, 1.02f, (byte)100, (byte)4,
+            p.setParameters(new Rectangle(384, 0 + 320, 128, 128), 0.7f, 1.02f, 100, 4,
                 rotation, 0.5f, null, 1, 0, false, -0.5f, Vector2.Zero, new Color(224, 224, 224));
 
             p.Teleport(position);
@@ -899,7 +899,7 @@ namespace TimeGuy
             // Final speed is a random 3 to 11 in the nudged direction.
             velocity = velocity * Game1.RandomNumber.Next(3, 12);
 
-            p.setParameters(new Rectangle(384, 0 + 320, 128, 128), 0.7f, 1.025f, (byte)150, (byte)8,
+            p.setParameters(new Rectangle(384, 0 + 320, 128, 128), 0.7f, 1.025f, 150, 8,
                 rotation, 0.5f, null, 1, 0, false, -0.5f, velocity, new Color(224, 224, 224));
 
             p.Teleport(position);
@@ -967,7 +967,7 @@ namespace TimeGuy
             float rotation = Entity.Vector2ToRadians(velocity);
 
             // A scale factor below 1 makes the trail shrink each step while it fades.
-            p.setParameters(new Rectangle(768, 0 + 1728, 128, 128), 1f, 0.975f, (byte)192, (byte)25,
+            p.setParameters(new Rectangle(768, 0 + 1728, 128, 128), 1f, 0.975f, 192, 25,
                 rotation, 0f, null, 1, 0, false, 0f, Vector2.Zero, Color.White);
 
             p.Teleport(position);
