@@ -207,7 +207,7 @@ namespace TimeGuy
 
             // The 24x32 source frame is drawn at 4x scale, giving 96x128 px. The offset lines that
             // up with the 48x84 collision box.
-            spriteBatch.Draw(texture, Position - new Vector2(12 * 2, 9 * 4) + new Vector2(damageOffset), new Rectangle(frameX * 24, 46, 24, 32), Color.White, 0f, new Vector2(0, 0), 4, flip, 0f);
+            spriteBatch.Draw(texture, Position - new Vector2(12 * 2, 9 * 4) + new Vector2(damageOffset), new Rectangle(frameX * 24, 46, 24, 32), Color.White, 0f, Vector2.Zero, 4, flip, 0f);
         }
 
         protected override void collidedWithTile(Vector2 adjVector)
